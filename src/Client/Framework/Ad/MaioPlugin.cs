@@ -1,0 +1,51 @@
+using UnityEngine;
+using System;
+
+namespace Client.Framework.Ad
+{
+    public class MaioPlugin : AdPlugin
+    {
+        private bool initalized;
+
+        private string key = "YOUR_MAIO_MEDIA_ID";
+
+        private const float ReloadInterval = 20f;
+
+        public override void Initialize(Action<bool> onFinishedForController)
+        {
+        }
+
+        public override bool IsReady()
+        {
+            return Maio.CanShow();
+        }
+
+        public override void Show(Action<bool> onFinished)
+        {
+        }
+
+        private void OnFinishedAdEventHandler(string zoneId, int playtime, bool skipped, string rewardParam)
+        {
+            this.state = State.PlaySuccess;
+        }
+
+
+        private void OnFailedAdEventHandler(string zoneId, Maio.FailReason reason)
+        {
+            state = State.PlayFailed;
+        }
+
+        void Update()
+        {
+            if (state == State.PlaySuccess || state == State.PlayFailed)
+            {
+                if (onFinishedForController != null)
+                {
+                    onFinishedForController(true);
+                }
+                onFinished(state == State.PlaySuccess);
+                state = State.Loaded;
+            }
+        }
+    }
+}
