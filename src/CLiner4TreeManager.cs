@@ -160,7 +160,7 @@ class CLiner4TreeManager                                //4分木による空間
         int RB_Elem = getPointElem(right, bottom);										//右下位置の空間番号取得
 
         // Ｌｅｖｅｌ最大空間から、対象オブジェクトの最小包含空間を探し出す
-        int def = RB_Elem - LT_Elem;
+        int def = RB_Elem ^ LT_Elem;
 
         uint level = 1;
         for (int i = 0; i < m_uiLevel; ++i)

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Client.Game.Controller.Shader;
-using Client.Framework.Analitics;
 using Client.Framework.Core;
 
 

@@ -142,7 +142,18 @@ namespace Client.Framework.Sounds
 		
 		public void FadeOutBGM(float interval)
 		{
-			
+			StartCoroutine(this._FadeOutBGM(interval));
+		}
+
+		// Update が音量を戻した後で、interval 秒かけて下げてから止める
+		System.Collections.IEnumerator _FadeOutBGM(float interval)
+		{
+			for (float time = 0f; time < interval; time += Time.deltaTime)
+			{
+				BGMsource.volume = this.volume.BGM * (1f - time / interval);
+				yield return null;
+			}
+			StopBGM();
 		}
 		
 		

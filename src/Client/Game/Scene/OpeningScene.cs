@@ -4,24 +4,14 @@ using DG.Tweening;
 
 using Client.Framework.Core;
 using Client.Framework.Scene;
-using Client.Framework.DebugSystem;
 using Client.Framework.Analitics;
 using Client.Framework.Server;
 using Client.Framework.Pools;
 using Client.Framework.Sounds;
-using Client.Framework.UI;
 using Client.Framework.Native;
-using Client.Framework.Scriptable;
 using Client.Framework.Localization;
-using Client.Framework.Maps;
-using Client.Framework.Procedures;
 using Client.Framework.Behaviours;
-using Client.Framework.Coroutines;
 using Client.Framework.Vender;
-using Client.Framework.Statuses;
-using Client.Framework.Enums;
-using Client.Game.Behaviours;
-using Client.Game.UI;
 
 namespace Client.Game.Scene
 {

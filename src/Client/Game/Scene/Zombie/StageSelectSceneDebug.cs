@@ -1,21 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Client.Framework.Ad;
-using Client.Framework.Analitics;
 using Client.Framework.Core;
 using Client.Framework.Sounds;
-using Client.Game.View.Scripts;
-using Client.Game.Model.Master;
-using Client.Framework.Dao;
-using Client.Game.Dialog;
 using Client.Game.Scene;
-using Client.Game.View.Dialog;
-using Client.Framework.Native;
 using Client.Game.Controller.Infection;
 using Client.Framework.Scene;
-using Client.Game.View.UI;
 using Client.Game.Scene.Zombie;
-using Client.Framework.Scripts;
 namespace Client.Game.Scene.Zombie
 {
 	public class StageSelectSceneDebug : CommonSceneDebug

@@ -1,5 +1,4 @@
 using Client.Framework.Core;
-using Client.Framework.View.Common;
 using Client.Framework.Scene;
 using Client.Game.Controller.Infection;
 

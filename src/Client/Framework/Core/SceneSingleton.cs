@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace Client.Framework.Core
+{
+    /// <summary>
+    /// シーンごとのシングルトン。シーンにあればそれを、無ければ作る
+    /// </summary>
+    public class SceneSingleton<T> : SystemBehaviour where T : SceneSingleton<T>
+    {
+        private static T instance;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = FindObjectOfType<T>();
+                    if (instance == null)
+                    {
+                        instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                    }
+                }
+                return instance;
+            }
+        }
+    }
+}
