@@ -51,6 +51,15 @@ public class AdVideoTimerButton : MonoBehaviour
 
     public void ShowMovie(Action<bool> onFinished)
     {
+        GameSingleton<AdVideoManager>.Instance.Show(result =>
+        {
+            if (result)
+            {
+                lockedTime = (int) Utility.GetUnixTime();
+                PlayerPrefsEx.SetInt(SaveKey.AdVideoLockedTime.ToString(), lockedTime, true);
+            }
+            onFinished(result);
+        });
     }
 
     public void SetActive(bool active)
@@ -64,6 +73,7 @@ public class AdVideoTimerButton : MonoBehaviour
 
     private void Initialze()
     {
+        lockedTime = PlayerPrefsEx.GetInt(SaveKey.AdVideoLockedTime.ToString(), 0);
     }
 
     private void DispCheck()

@@ -20,5 +20,6 @@ public class FullScreenAdScript : MonoBehaviour {
     }
 
     public void showAd() {
+        IMobileSdkAdsUnityPlugin.show(sid);
     }
 }

@@ -20,5 +20,6 @@ public class InterstitialScene : MonoBehaviour {
     }
 
     public void showAd() {
+        IMobileSdkAdsUnityPlugin.show(sid);
     }
 }

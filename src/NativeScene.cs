@@ -61,13 +61,13 @@ public class NativeScene : MonoBehaviour {
     }
 
     /// <summary>
-    /// Breaks are placed by index in the already lengthened string, and the loop bound is
-    /// recomputed from it. A 40-character text comes out as 17, 16 and 7 characters on three lines.
-    /// A null description throws.
+    /// Breaks are placed from the end, so the breaks already inserted never shift the next index. A
+    /// 40-character text comes out as 17, 17 and 6 characters on three lines. A null description
+    /// throws.
     /// </summary>
     private string DivideStringForGameObject(string s) {
         int line = 17;
-        for (int i = 0; i < s.Length / line; i++) {
+        for (int i = s.Length / line - 1; i >= 0; i--) {
             s = s.Substring(0, line * (i + 1)) + "\n" + s.Substring(line * (i + 1));
         }
         return s;

@@ -68,12 +68,12 @@ public class NativeWideScene : MonoBehaviour {
     }
 
     /// <summary>
-    /// Same 17-character wrapping as NativeScene: a 40-character text ends up as lines of 17, 16
-    /// and 7.
+    /// Same 17-character wrapping as NativeScene: a 40-character text ends up as lines of 17, 17
+    /// and 6.
     /// </summary>
     private string DivideStringForGameObject(string s) {
         int line = 17;
-        for (int i = 0; i < s.Length / line; i++) {
+        for (int i = s.Length / line - 1; i >= 0; i--) {
             s = s.Substring(0, line * (i + 1)) + "\n" + s.Substring(line * (i + 1));
         }
         return s;

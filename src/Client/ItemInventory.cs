@@ -151,7 +151,7 @@ namespace Client {
 			}
 
 			// 受取済み一覧へ
-			if (recievedInventoryList.Count > HistoryCount) {
+			if (recievedInventoryList.Count >= HistoryCount) {
 				recievedInventoryList.RemoveAt(0);
 			}
 			item.createdAt = DateTimeEx.NowString();

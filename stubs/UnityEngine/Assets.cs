@@ -74,7 +74,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        [NonSerialized] private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public string currentState { get; private set; }
         public void SetBool(string name, bool value) { bools[name] = value; }
         public bool GetBool(string name) { return bools.TryGetValue(name, out bool value) && value; }

@@ -83,7 +83,7 @@ namespace UnityEngine
             while (true)
             {
                 Component next = pendingAwake.FirstOrDefault(c => c.destroyed || c.gameObject.isAsset || c.gameObject.activeInHierarchy);
-                if (next == null) return;
+                if (ReferenceEquals(next, null)) return;
                 pendingAwake.Remove(next);
                 if (next.destroyed || next.gameObject.isAsset) continue;
                 next.awoken = true;

@@ -4,7 +4,6 @@ using GoogleMobileAds.Api;
 using Client.Framework.Core;
 using System;
 using Client.Game;
-using UnityEngine.SocialPlatforms;
 
 namespace Client.Framework.Ad
 {
@@ -69,6 +68,13 @@ namespace Client.Framework.Ad
         }
         public override void Initialize()
         {
+            if (initilaized)
+            {
+                return;
+            }
+            initilaized = true;
+            RequestBanner();
+            RequestInterstitial();
 		}
 
 		private IEnumerator GetNetworkImage( UnityEngine.UI.RawImage img)
@@ -81,6 +87,18 @@ namespace Client.Framework.Ad
 
         public void ShowBanner(bool active)
         {
+            if (banner == null)
+            {
+                return;
+            }
+            if (active && PlayerPrefsEx.GetString(GameConfig.SaveKey.RemoveAd.ToString()) != GameConfig.SaveKey.RemoveAd.ToString())
+            {
+                banner.Show();
+            }
+            else
+            {
+                banner.Hide();
+            }
         }
 
         private void RequestBanner()
@@ -113,6 +131,14 @@ namespace Client.Framework.Ad
 
         public void ShowInterstitial(Action onClosed)
         {
+            if (interstitialState != InterstitialState.Loaded || PlayerPrefsEx.GetString(GameConfig.SaveKey.RemoveAd.ToString()) == GameConfig.SaveKey.RemoveAd.ToString())
+            {
+                onClosed();
+                return;
+            }
+            onInterstitialClosed = onClosed;
+            interstitialState = InterstitialState.Showing;
+            interstitial.Show();
         }
 
 		private void _ServerInterstitialTime()

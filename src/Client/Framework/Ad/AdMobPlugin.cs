@@ -18,6 +18,9 @@ namespace Client.Framework.Ad
 
         public override void Initialize(Action<bool> onFinishedForController)
 		{
+            base.Initialize(onFinishedForController);
+            RegistHandler();
+            RequestRewardBasedVideo();
 		}
 
         public override bool IsReady()
@@ -33,6 +36,8 @@ namespace Client.Framework.Ad
 
         public override void Show(Action<bool> onFinished)
         {
+            this.onFinished = onFinished;
+            RewardBasedVideoAd.Instance.Show();
         }
 
         private void RequestRewardBasedVideo()

@@ -27,7 +27,9 @@ namespace Client.Framework.Ad
         }
 
         public virtual void Initialize(Action<bool> onFinishedForController)
-        { }
+        {
+            this.onFinishedForController = onFinishedForController;
+        }
         public virtual bool IsReady()
         {
             return false;

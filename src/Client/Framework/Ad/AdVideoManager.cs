@@ -27,6 +27,17 @@ namespace Client.Framework.Ad
 
         public override void Initialize()
         {
+            if (initlaized)
+            {
+                return;
+            }
+            initlaized = true;
+            baseInterval = 300;
+            _AddPlugin(PluginType.MaioPlugin, 1, 5);
+            _AddPlugin(PluginType.AppLovinPlugin, 2, 5);
+            _AddPlugin(PluginType.AdMobPlugin, 3, 5);
+            _AddPlugin(PluginType.UnityAdsPlugin, 4, 0);
+            pluginList.Sort((a, b) => a.priority - b.priority);
         }
 
         public bool IsReady()
@@ -57,6 +68,25 @@ namespace Client.Framework.Ad
 
         public void Show(Action<bool> onClosed)
         {
+            if (PlayerPrefsEx.GetString(GameConfig.SaveKey.RemoveAd.ToString()) == GameConfig.SaveKey.RemoveAd.ToString())
+            {
+                onClosed(true);
+                return;
+            }
+
+            for (int i = 0; i < pluginList.Count; i++)
+            {
+                if (!pluginList[i].IsUnderCapAndShowPlay() || !pluginList[i].plugin.IsReady())
+                {
+                    continue;
+                }
+                playing = true;
+                GameSingleton<SoundManager>.Instance.volume.Mute = true;
+                pluginList[i].AddShowCount();
+                pluginList[i].plugin.Show(onClosed);
+                return;
+            }
+            onClosed(false);
         }
 
         private void _AddPlugin(PluginType type, int priority, int cap)

@@ -11,6 +11,10 @@ namespace Client.Framework.Ad
 
         public override void Initialize(Action<bool> onFinishedForController)
         {
+            base.Initialize(onFinishedForController);
+            AppLovin.InitializeSdk();
+            AppLovin.SetUnityAdListener(gameObject.name);
+            RequestRewardVideo();
         }
 
         public override bool IsReady()
@@ -20,6 +24,8 @@ namespace Client.Framework.Ad
 
         public override void Show(Action<bool> onFinished)
         {
+            this.onFinished = onFinished;
+            AppLovin.ShowRewardedInterstitial();
         }
 
         private void RequestRewardVideo()

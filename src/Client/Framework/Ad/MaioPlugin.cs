@@ -13,6 +13,15 @@ namespace Client.Framework.Ad
 
         public override void Initialize(Action<bool> onFinishedForController)
         {
+            base.Initialize(onFinishedForController);
+            if (initalized)
+            {
+                return;
+            }
+            initalized = true;
+            Maio.OnFinishedAd += OnFinishedAdEventHandler;
+            Maio.OnFailed += OnFailedAdEventHandler;
+            Maio.Start(key);
         }
 
         public override bool IsReady()
@@ -22,6 +31,8 @@ namespace Client.Framework.Ad
 
         public override void Show(Action<bool> onFinished)
         {
+            this.onFinished = onFinished;
+            Maio.Show();
         }
 
         private void OnFinishedAdEventHandler(string zoneId, int playtime, bool skipped, string rewardParam)

@@ -1,6 +1,7 @@
 using Client.Framework.Core;
 using Client.Framework.Server;
 using Client.Game;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -38,6 +39,36 @@ namespace Client.Framework.Ad
         // Use this for initialization
         void Start ()
         {
+            if (PlayerPrefsEx.GetString(GameConfig.SaveKey.RemoveAd.ToString()) == GameConfig.SaveKey.RemoveAd.ToString())
+            {
+                SetActive(false);
+                return;
+            }
+
+            IMobileSdkAdsUnityPlugin.registerInline(partnerId, mediaId, spotId);
+            IMobileSdkAdsUnityPlugin.start(spotId);
+            StartCoroutine(_Load());
+        }
+
+        // UpdateInterval ごとに広告を取り直す
+        private IEnumerator _Load()
+        {
+            while (true)
+            {
+                IMobileSdkAdsUnityPlugin.getNativeAdData(spotId, adArray =>
+                {
+                    IMobileNativeAdObject ad = adArray[0];
+                    AdTitle.text = ad.AdTitle;
+                    AdDescription.text = ad.AdDescription;
+                    AdSponcered.text = ad.AdSponserd;
+                    AdImage.texture = ad.AdImage;
+                    ad.setClickListener(AdImage.gameObject);
+                    ad.setClickListener(AdTitle.gameObject);
+                    ad.setClickListener(AdDescription.gameObject);
+                    ad.setClickListener(AdSponcered.gameObject);
+                });
+                yield return new WaitForSeconds(UpdateInterval);
+            }
         }
     }
 }

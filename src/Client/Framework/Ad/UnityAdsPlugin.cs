@@ -25,7 +25,8 @@ namespace Client.Framework.Ad
 
         public override void Show(Action<bool> onFinished)
         {
-            onFinished(true);
+            this.onFinished = onFinished;
+            Advertisement.Show(RewardedZoneId, new ShowOptions { resultCallback = UnityAdMovieResult });
         }
 
         private void UnityAdMovieResult(ShowResult result)

@@ -98,7 +98,7 @@ namespace Client.Game.Scene
 			var debugMenu = GetComponent<DebugMenuBase>();
 			if(debugMenu != null && Debug.isDebugBuild)
 			{
-
+				debugMenu.Setup();
 			}
 		}
 

@@ -201,16 +201,15 @@ namespace Client.Game.Scene
 				//ステージセレクト
 				GameSingleton<SceneManager>.Instance.FadeIn(0.25f, "ColorFadeTransition");
 
-				// The stage-20 script plays only when stage 20 is open, the
-				// StageSelectSceneStage10 flag count is 0, and the label exists. The banner is
-				// hidden first.
+				// The stage-20 script plays only when stage 20 is open, the clear flag count of
+				// its own label is 0, and the label exists. The banner is hidden first.
 				string debugLabel = "StageSelectSceneStage"+20;
 				if(forwardStage >= 20)
 				{
 					//コレクションボタン回して
 					collectionButton.SetActive(true);
 
-					if(SceneSingleton<ScriptEngine>.Instance.GetClearFlagCount("StageSelectSceneStage10") == 0 && SceneSingleton<ScriptEngine>.Instance.IsExistLabel(debugLabel))
+					if(SceneSingleton<ScriptEngine>.Instance.GetClearFlagCount(debugLabel) == 0 && SceneSingleton<ScriptEngine>.Instance.IsExistLabel(debugLabel))
 					{
 						GameSingleton<AdMob>.Instance.ShowBanner(false);
 						SceneSingleton<ScriptEngine>.Instance.Play(debugLabel, ()=>

@@ -154,8 +154,7 @@ namespace Client.Game.Controller.Items {
 		/// 購入ログ消去。
 		/// </summary>
 		public void ClearRegistList() {
-			// Only the stored list is emptied. productLogList in memory keeps its entries until
-			// Initialize reloads it.
+			productLogList.Clear();
 			PlayerPrefsEx.SetList(SaveKey.ProductLogList.ToString(), new List<ProductLog>());
 		}
 	}

@@ -5,7 +5,6 @@ using Client.Framework.Scripts;
 using Client.Game.Controller.Actors;
 using Client.Game.Controller.Infection;
 using Client.Game.View.Common;
-using Client.Game.Controller.Photo;
 using Client.Framework.Native;
 using Client.Game.Controller;
 using Client.Framework.Sounds;
@@ -48,8 +47,7 @@ namespace Client.Game.Scene.Zombie.State
 			//誰かが出口に到達した。
 			if (SceneSingleton<HumanActorManager>.Instance.firstExitActor != null)
 			{
-				// Once someone has reached the exit, no later rule is checked.
-				return 0;
+				return -1;
 			}
 
 			//プレイヤーが死亡した。
@@ -130,7 +128,7 @@ namespace Client.Game.Scene.Zombie.State
 							GameSingleton<SoundManager>.Instance.StopBGM();
 							telopData.nextScene = "EndingScene";
 						}
-						else if(Singleton<StageInfo>.Instance.GetCurrentStage() + 1 == 20 && SceneSingleton<ScriptEngine>.Instance.IsExistLabel("StageSelectSceneStage" + 20) && SceneSingleton<ScriptEngine>.Instance.GetClearFlagCount("StageSelectSceneStage10") == 0)
+						else if(Singleton<StageInfo>.Instance.GetCurrentStage() + 1 == 20 && SceneSingleton<ScriptEngine>.Instance.IsExistLabel("StageSelectSceneStage" + 20) && SceneSingleton<ScriptEngine>.Instance.GetClearFlagCount("StageSelectSceneStage" + 20) == 0)
 						{
 							telopData.nextScene = "StageSelectScene";
 						}
