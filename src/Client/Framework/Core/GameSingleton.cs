@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace Client.Framework.Core
 {
     /// <summary>
@@ -15,11 +13,7 @@ namespace Client.Framework.Core
             {
                 if (instance == null)
                 {
-                    instance = FindObjectOfType<T>();
-                    if (instance == null)
-                    {
-                        instance = new GameObject(typeof(T).Name).AddComponent<T>();
-                    }
+                    instance = FindOrCreate<T>();
                     DontDestroyOnLoad(instance.gameObject);
                 }
                 return instance;

@@ -44,5 +44,12 @@ namespace Client.Framework.Core
         {
             return gameObject.activeSelf;
         }
+
+        // シングルトン用: シーンにあればそれを、無ければ作る
+        protected static T FindOrCreate<T>() where T : SystemBehaviour
+        {
+            T found = FindObjectOfType<T>();
+            return found != null ? found : new GameObject(typeof(T).Name).AddComponent<T>();
+        }
     }
 }
