@@ -78,9 +78,17 @@ namespace Host
                     {
                         Console.WriteLine("> " + line);
                     }
-                    if (!Run(line))
+                    try
                     {
-                        break;
+                        if (!Run(line))
+                        {
+                            break;
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        // Unity と同じく、ボタンやデバッグ項目の例外は出して次のコマンドへ
+                        Console.WriteLine("[host] error: " + e);
                     }
                 }
             }

@@ -67,6 +67,11 @@ namespace Tests
             Assert.Equal(AdMob.InterstitialState.Loading, admob.interstitialState);
             Play.Frames(1);
             Assert.Equal(AdMob.InterstitialState.Loaded, admob.interstitialState);
+
+            // 表示間隔 (100 秒) の間は出さずにすぐ閉じる
+            closed = false;
+            admob.ShowInterstitial(() => closed = true);
+            Assert.True(closed && !admob.IsInterstitialShow());
         }
 
         [Fact]

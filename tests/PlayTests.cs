@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using Client;
+using Client.Framework.Scene;
 using Client.Framework.Server;
 using Client.Game.Controller.Actors;
 using Client.Game.Controller.Infection;
@@ -153,12 +154,14 @@ namespace Tests
         [Fact]
         public void Ending_BagsEndTheGameThenStoryLinesPerTapThenTitle()
         {
-            var scene = Open(() => StageInfo.Instance.SetCurrentStage(20), "EndingScene");
+            // SceneManager は (ゲームと同じく) シーンより先にある
+            var scene = Open(() => { StageInfo.Instance.SetCurrentStage(20); SceneManager.Instance.IsFading(); }, "EndingScene");
             Route(3, 9, 3, 8, 3, 7, 3, 6, 4, 6, 4, 5, 4, 4, 3, 4, 2, 4, 2, 3, 2, 2, 2, 1, 1, 1);
             Assert.True(Play.Until(() => State == "Ending", 20));
             Assert.Equal(100, StageInfo.Instance.GetScore(20));
             Assert.Equal(StageInfo.Result.Clear, StageInfo.Instance.GetResult(20));
 
+            var log = Play.CaptureLog();
             string[] lines = { "The last people in town have turned.", "The streets are quiet now.", "But beyond the river, another town is waking up.", "Thank you for playing." };
             Assert.True(Play.Until(() => Text("ScenarioText") == lines[0]));
             Assert.False(scene.menuContainer.activeSelf || scene.timerText.gameObject.activeSelf);
@@ -172,6 +175,8 @@ namespace Tests
                 Input.Release();
                 Assert.True(Play.Until(() => i < lines.Length ? Text("ScenarioText") == lines[i] : Application.loadedLevelName == "TitleScene"));
             }
+            Play.Frames(60);
+            Assert.Single(log, "[scene] TitleScene");
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
+using Client.Framework.Ad;
 using Client.Framework.Core;
 using Client.Framework.Native;
 using Client.Framework.Server;
@@ -274,6 +275,17 @@ namespace Tests
             {
                 Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", saved);
             }
+        }
+
+        [Fact]
+        public void AdMob_FirstInterstitialWaitsForServerInterval()
+        {
+            Play.Reset();
+            AdMob.Instance.Initialize();
+            Assert.True(Wait(() => (float)typeof(AdMob).GetField("interstitialTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AdMob.Instance) > 90));
+            bool closed = false;
+            AdMob.Instance.ShowInterstitial(() => closed = true);
+            Assert.True(closed && !AdMob.Instance.IsInterstitialShow());
         }
 
         [Fact]

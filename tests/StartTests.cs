@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using Client.Framework.DebugSystem;
 using Client.Framework.Scene;
+using Client.Framework.Sounds;
 using Client.Framework.UI.Dialog;
 using Client.Game.Scene;
 using Host;
@@ -163,6 +164,9 @@ namespace Tests
             bool shown = false;
             Assert.True(Play.Until(() => (shown |= GameObject.Find("OpeningText") != null) || Application.loadedLevelName == "StageSelectScene"));
             Assert.False(shown);
+            // タイトルの BGM のフェードはステージ選択の BGM を止めない
+            Play.Frames(60);
+            Assert.True(SoundManager.Instance.GetComponent<AudioSource>().isPlaying);
         }
 
         [Fact]
@@ -279,6 +283,33 @@ namespace Tests
             menu.Run("データリセット");
             Assert.False(PlayerPrefs.HasKey("FastItemCount"));
             Assert.False(menu.Run("none"));
+        }
+
+        [Fact]
+        public void Host_HandlerErrorIsPrintedAndNextCommandRuns()
+        {
+            Play.Reset();
+            typeof(SceneBase).GetField("initalized", Any).SetValue(null, false);
+            string prefs = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
+            Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", "1");
+            TextReader stdin = Console.In;
+            TextWriter stdout = Console.Out;
+            var output = new StringWriter();
+            Console.SetIn(new StringReader("debug ポイント abc\ndebug ポイント 250\n"));
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, Host.Program.Main(new[] { "--scene", "StageSelectScene" }));
+            }
+            finally
+            {
+                Console.SetIn(stdin);
+                Console.SetOut(stdout);
+                File.Delete(prefs);
+            }
+            Assert.Contains("[host] error: System.FormatException", output.ToString());
+            Assert.Equal(250, PlayerPrefs.GetInt("CurrentPoint"));
         }
 
         [Fact]

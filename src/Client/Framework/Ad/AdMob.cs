@@ -75,6 +75,7 @@ namespace Client.Framework.Ad
             initilaized = true;
             RequestBanner();
             RequestInterstitial();
+            _ServerInterstitialTime();
 		}
 
 		private IEnumerator GetNetworkImage( UnityEngine.UI.RawImage img)
@@ -131,13 +132,14 @@ namespace Client.Framework.Ad
 
         public void ShowInterstitial(Action onClosed)
         {
-            if (interstitialState != InterstitialState.Loaded || PlayerPrefsEx.GetString(GameConfig.SaveKey.RemoveAd.ToString()) == GameConfig.SaveKey.RemoveAd.ToString())
+            if (interstitialState != InterstitialState.Loaded || interstitialTimer > 0f || PlayerPrefsEx.GetString(GameConfig.SaveKey.RemoveAd.ToString()) == GameConfig.SaveKey.RemoveAd.ToString())
             {
                 onClosed();
                 return;
             }
             onInterstitialClosed = onClosed;
             interstitialState = InterstitialState.Showing;
+            interstitialTimer = InterstitialInterval;
             interstitial.Show();
         }
 

@@ -64,12 +64,14 @@ namespace Client.Framework.Scene
             {
                 return;
             }
-            fading = false;
-            if (nextScene != null)
+            if (nextScene == null)
             {
-                Application.LoadLevel(nextScene);
-                nextScene = null;
+                fading = false;
+                return;
             }
+            // 読み込みが済む次のフレームまではフェード中のまま (待っているシーンが二度 Load しないように)
+            Application.LoadLevel(nextScene);
+            nextScene = null;
         }
     }
 }

@@ -145,11 +145,13 @@ namespace Client.Framework.Sounds
 			StartCoroutine(this._FadeOutBGM(interval));
 		}
 
-		// Update が音量を戻した後で、interval 秒かけて下げてから止める
+		// Update が音量を戻した後で、interval 秒かけて下げてから止める。その BGM が止められるか替えられたらやめる
 		System.Collections.IEnumerator _FadeOutBGM(float interval)
 		{
+			AudioClip clip = BGMsource.clip;
 			for (float time = 0f; time < interval; time += Time.deltaTime)
 			{
+				if (BGMsource.clip != clip) yield break;
 				BGMsource.volume = this.volume.BGM * (1f - time / interval);
 				yield return null;
 			}
