@@ -107,6 +107,7 @@ class CLiner4TreeManager                                //4分木による空間
             //同じ空間の属するリストについて、当たり判定リストを作成
             while (pList1 != null)
             {
+                if (m_CheckList.Length < checkListCount + 2) System.Array.Resize(ref m_CheckList, m_CheckList.Length * 2);	//足りなければ広げる
                 m_CheckList[checkListCount++] = pList0;							//リストを登録
                 m_CheckList[checkListCount++] = pList1;							//リストを登録
                 pList1 = (CTreeList)pList1.m_pNext;								//リストを登録
@@ -114,6 +115,7 @@ class CLiner4TreeManager                                //4分木による空間
 
             for (i = 0; i < treeStackCount; ++i)
             {
+                if (m_CheckList.Length < checkListCount + 2) System.Array.Resize(ref m_CheckList, m_CheckList.Length * 2);	//足りなければ広げる
                 m_CheckList[checkListCount++] = pList0;							//リストを登録
                 m_CheckList[checkListCount++] = m_TreeStack[i];					//リストを登録
             }
@@ -162,7 +164,7 @@ class CLiner4TreeManager                                //4分木による空間
         // Ｌｅｖｅｌ最大空間から、対象オブジェクトの最小包含空間を探し出す
         int def = RB_Elem ^ LT_Elem;
 
-        uint level = 1;
+        uint level = 0;
         for (int i = 0; i < m_uiLevel; ++i)
         {
             uint tmp = (uint)(def >> (i * 2)) & 0x03u;

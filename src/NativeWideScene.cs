@@ -46,9 +46,8 @@ public class NativeWideScene : MonoBehaviour {
             currentNativeAdDataForGameObject = adData1;
             currentNativeAdDataForGameObject.setClickListener(AdImage1, expireTime);
 
-            // Index 1 is read even if fewer than two ads came back, which throws
-            // IndexOutOfRangeException.
-            IMobileNativeAdObject adData2 = adArray[1];
+            // When only one ad came back, the UI slot shows the same ad.
+            IMobileNativeAdObject adData2 = adArray.Length > 1 ? adArray[1] : adData1;
             // GUI用表示用データ生成
             AdTitle2.text = adData2.AdTitle;
             AdDescription2.text = adData2.AdDescription;

@@ -65,6 +65,11 @@ namespace Tests
             otherHits.Clear();
             manager.OnUpdate();
             Assert.Empty(otherHits);
+
+            // 同じ所に数百あっても、組の一覧は溢れない
+            for (int i = 0; i < 400; i++) manager.AddCollider(Circle(30, 30, 0).Item1);
+            manager.OnUpdate();
+            Assert.Empty(otherHits);
         }
 
         private static string WriteResources()
@@ -198,6 +203,10 @@ namespace Tests
             Assert.Equal(225, (int)AMath.Pow(1.5f, 2, 10000, 100));
             Assert.Equal(15f, AMath.Liner(5, 0, 10, 10, 20));
             Assert.Equal(-90f, AMath.RoundDeg(270));
+            Assert.Equal(90f, AMath.RoundDeg(-270));
+            Assert.Equal(2f * Mathf.PI - 4f, AMath.RoundPI(-4f), 3);
+            Assert.Equal(-2, AMath.RoundToInt(-1.55f));
+            Assert.Equal(0f, AMath.Angle2DDeg(new Vector2(1, 1), new Vector2(1, 1)), 3);
             Assert.Equal(90f, AMath.AngleY(Vector3.forward, new Vector3(1, 0, 0)), 3);
             Assert.Equal(-90f, AMath.AngleY(Vector3.forward, new Vector3(-1, 0, 0)), 3);
             Assert.Equal(3, AMath.Range(0, 7, 3));

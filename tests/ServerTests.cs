@@ -45,7 +45,7 @@ namespace Tests
                     ?? throw new InvalidOperationException("GameServer.dll and Program.sln not found");
                 foreach (string a in new[] { "run", "--project", Path.Combine(root, "stubs", "GameServer"), "--no-launch-profile", "--" }) psi.ArgumentList.Add(a);
             }
-            foreach (string a in new[] { port.ToString(), "--min-version", "1.5", "--compensation", CompensatedUser + "=" + Compensation, "--time-offset", TimeOffset.ToString() })
+            foreach (string a in new[] { port.ToString(), "--min-version", "1.5", "--store-url", "https://example.com/store?id=game", "--compensation", CompensatedUser + "=" + Compensation, "--time-offset", TimeOffset.ToString() })
             {
                 psi.ArgumentList.Add(a);
             }
@@ -175,6 +175,40 @@ namespace Tests
             Assert.Equal(12, PlayerPrefs.GetInt("Gems"));
         }
 
+        // 残高の応答が空、または削除が失敗すれば、失敗で呼び返して何も変えない
+        [Fact]
+        public void DeviceChange_FailsWhenBalanceOrDeleteFails()
+        {
+            string balance = "";
+            using var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + GameServerFixture.FreePort() + "/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext c = listener.GetContext();
+                    string path = c.Request.Url.AbsolutePath;
+                    byte[] body = System.Text.Encoding.UTF8.GetBytes(path.EndsWith("execute.php") ? "value=moved-user" : path.EndsWith("balance.php") ? balance : "");
+                    c.Response.StatusCode = path.EndsWith("delete.php") ? 500 : 200;
+                    c.Response.OutputStream.Write(body, 0, body.Length);
+                    c.Response.Close();
+                }
+            });
+            Environment.SetEnvironmentVariable("UNITY_SERVER", listener.Prefixes.First().TrimEnd('/'));
+            Play.Reset();
+            DeviceChangeManager.Instance.Initialize(GameConfig.BundleId);
+            var results = new List<bool>();
+            foreach (string b in new[] { "", "value=4" })
+            {
+                balance = b;
+                DeviceChangeManager.Instance.ChangeExecute("PASSWORD", (ok, message) => results.Add(ok));
+                Assert.True(Wait(() => results.Count == (b == "" ? 1 : 2)));
+            }
+            Assert.DoesNotContain(true, results);
+            Assert.Equal(("", 0), (PlayerPrefs.GetString("UserId"), GemManager.Instance.Gems));
+        }
+
         [Fact]
         public void ForceUpdate_BelowMinimumShowsDialogAndStore()
         {
@@ -189,7 +223,7 @@ namespace Tests
                 ForceUpdateManager.Instance.UpdateCheck(() => completed = true);
                 Assert.True(Wait(() => NativeDialogManager.Current != null));
                 NativeDialogManager.Answer(1);
-                Assert.Contains("[OpenURL] https://example.com/store", log);
+                Assert.Contains("[OpenURL] https://example.com/store?id=game", log);
                 Assert.False(completed);
 
                 Application.version = "1.5";
@@ -292,6 +326,7 @@ namespace Tests
         public void ServerTime_FollowsServerAndDebugTime()
         {
             Play.Reset();
+            List<string> log = Play.CaptureLog();
             try
             {
                 bool done = false;
@@ -302,6 +337,15 @@ namespace Tests
                 Assert.Equal(DateTimeEx.Now.ToString("yyyy/MM/dd"), DateTimeEx.Today);
                 Assert.True(DateTimeEx.Instance.IsOpen(server.AddHours(-1).ToString("s"), server.AddHours(1).ToString("s")));
                 Assert.False(DateTimeEx.Instance.IsOpen(DateTime.Now.AddHours(-1).ToString("s"), DateTime.Now.AddHours(1).ToString("s")));
+
+                // 止めている間に時が過ぎ、再開で時刻サーバーに届かなくても、ずれは前のまま
+                Environment.SetEnvironmentVariable("UNITY_SERVER", "http://127.0.0.1:" + GameServerFixture.FreePort());
+                System.Threading.Thread.Sleep(2500);
+                Engine.Pause(true);
+                Engine.Pause(false);
+                Assert.True(Wait(() => log.Count(l => l.Contains("ずれています")) == 2));
+                long[] diffs = log.Where(l => l.Contains("ずれています")).Select(l => long.Parse(System.Text.RegularExpressions.Regex.Match(l, "-?[0-9]+").Value)).ToArray();
+                Assert.InRange(diffs[1] - diffs[0], -1, 1);
 
                 DateTimeEx.SetDebugDateTime(new DateTime(2020, 2, 29, 12, 0, 0));
                 Assert.Equal(new DateTime(2020, 2, 29, 12, 0, 0), DateTimeEx.Now);

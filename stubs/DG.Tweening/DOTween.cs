@@ -12,14 +12,14 @@ namespace DG.Tweening
             return null;
         }
 
-        // 止めた / 動かし直した Tween の数 (いつも 0)
+        // 止めた / 続きから動かした Tween の数 (いつも 0)
         public static int PauseAll()
         {
             paused = true;
             return 0;
         }
 
-        public static int RestartAll()
+        public static int PlayAll()
         {
             paused = false;
             return 0;

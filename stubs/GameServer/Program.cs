@@ -80,8 +80,6 @@ namespace GameServer
                 else if (i == 0 && int.TryParse(a, out int p) && p > 0 && p < 65536) port = p;
                 else throw new ArgumentException("unknown argument: " + a);
             }
-            // The game reads replies with Split('=')[1], so the URL must not contain '='.
-            if (storeUrl.Contains('=')) throw new ArgumentException("--store-url must not contain '='");
         }
 
         static void Handle(HttpListenerContext context)

@@ -169,7 +169,7 @@ namespace Client.Framework.Ad
                         var time = int.Parse(www.text);
                         interstitialTimer = time;
                     }
-                    catch (System.ArgumentException ex)
+                    catch (System.Exception ex)
                     {
                         Debug.Log("NativeAd : Try catch Exception:" + ex);
                     }

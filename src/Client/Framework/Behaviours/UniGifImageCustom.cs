@@ -57,6 +57,7 @@ public class UniGifImageCustom : MonoBehaviour
 		}
 		if( ! File.Exists( path ) ){
 			Debug.Log("UniGifImageCustom File["+path+"]がありません" );
+			onCompleted();
 			return;
 		}
 		

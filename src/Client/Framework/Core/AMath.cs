@@ -59,7 +59,7 @@ namespace Client.Framework.Core
             }
             else
             {
-                return (int)(value - .4f);
+                return (int)Mathf.Floor(value + .5f);
             }
         }
 
@@ -162,14 +162,14 @@ namespace Client.Framework.Core
         /// <summary> ラジアン角度 round_radian = -Pi ~ Pi </summary>
         public static float RoundPI(float rad)
         {
-            float deg = rad % (Mathf.PI * 2f);
+            float deg = (rad % (Mathf.PI * 2f) + Mathf.PI * 2f) % (Mathf.PI * 2f);
             return (deg <= Mathf.PI) ? deg : deg - Mathf.PI * 2f;
         }
 
         /// <summary> 度数角度 round_degree = -180f ~ 180f </summary>
         public static float RoundDeg(float deg)
         {
-            float deg2 = deg % 360f;
+            float deg2 = (deg % 360f + 360f) % 360f;
             return (deg2 <= 180f) ? deg2 : deg2 - 360f;
         }
 
@@ -185,7 +185,7 @@ namespace Client.Framework.Core
         /*=== 2d用角度生成関数 ===*/
         public static float Angle2DDeg(Vector2 src, Vector2 dest)
         {
-            return AngleY(new Vector3(src.x, 0f, -src.y), new Vector3(dest.x, 0f, dest.y));
+            return AngleY(new Vector3(src.x, 0f, -src.y), new Vector3(dest.x, 0f, -dest.y));
         }
 
         #endregion 角度変換関係

@@ -210,6 +210,7 @@ namespace Client.Framework.Core
         {
             GameSingleton<Restful>.Instance.GET(TimeURL, www =>
             {
+                bool received = false;
                 if (string.IsNullOrEmpty(www.error))
                 {
                     var json = www.text;
@@ -217,11 +218,13 @@ namespace Client.Framework.Core
                     if (clazz != null)
                     {
                         serverUnixTime = (long)clazz.st;
+                        received = true;
                     }
                 }
-                if (serverUnixTime == 0)
+                // 取れなかったときは前回のずれのまま (一度も取れていなければ端末の時刻)
+                if (!received || serverUnixTime == 0)
                 {
-                    serverUnixTime = _GetUnixTime();
+                    serverUnixTime = _GetUnixTime() + diffUnixTime;
                 }
                 onCompleted();
             });

@@ -136,7 +136,12 @@ namespace Client.Framework.Server
 					 {
 
 						string[] coindatas = coinwww.text.Split('=');
-						int gems = int.Parse(coindatas[1]);
+						int gems;
+						if (!string.IsNullOrEmpty(coinwww.error) || coindatas.Length < 2 || !int.TryParse(coindatas[1], out gems))
+						{
+							onComplete(false, "エラーが発生しました。機種変更を中断します。");
+							return;
+						}
 
 						post["pw"] = string.Empty;
 
@@ -155,9 +160,18 @@ namespace Client.Framework.Server
 						        // 機種変更に成功
 								onComplete(true, "機種変更に成功しました。再起動します。");
 							}
+							else
+							{
+								onComplete(false, "[エラー]" + deletewww.text);
+							}
 
 						});
 					 });
+				}
+				else
+				{
+					// 想定外の応答
+					onComplete(false, "エラーが発生しました。機種変更を中断します。");
 				}
 			});
 		}

@@ -67,8 +67,7 @@ namespace Client.Framework.Server
                         if (www.text.IndexOf("url=") >= 0)
                         {
                             // [Receive] url=[URL]
-                            string[] datas = www.text.Split('=');
-                            ShowDialog(datas[1]);
+                            ShowDialog(www.text.Substring(www.text.IndexOf("url=") + 4));
                         }
                         else
                         {

@@ -173,16 +173,21 @@ namespace Client.Framework.Server
                     {
                         Debug.Log("GemController Compensation [Exist] " + value);
 
-                        // jemを補填しちゃいます
-                        this.compenationValue = value;
-                        this.Add(value);
-
                         // サーバ側の登録を削除
                         {
                             string deleteurl = string.Format("{0}{1}", "https://games.example/api/", "common/operationgemdelete.php");
                             Restful.Instance.POST(deleteurl, post, (WWW wwwdelete) =>
                             {
                                 Debug.Log("GemController Compesation [Delete]");
+                                // 消せなければ次の確認でまた受け取るので、ここでは補填しない
+                                if (!wwwdelete.isDone || !string.IsNullOrEmpty(wwwdelete.error))
+                                {
+                                    onComplete(0);
+                                    return;
+                                }
+                                // jemを補填しちゃいます
+                                this.compenationValue = value;
+                                this.Add(value);
                                 onComplete(value);
                             });
                         }

@@ -32,7 +32,7 @@ namespace Client.Framework.Tiled
 
 		public override string ToString()
 		{
-			return string.Format("[Layer: name={0}, width={1}, height={2}, type={3}, visible={4}, opacity={5}, x={6}, y={7}, data.length={8}, properties={9}]", name, width, height, type, visible, opacity, x, y, data.Count, properties);
+			return string.Format("[Layer: name={0}, width={1}, height={2}, type={3}, visible={4}, opacity={5}, x={6}, y={7}, data.length={8}, properties={9}]", name, width, height, type, visible, opacity, x, y, data != null ? data.Count : 0, properties);
 		}
 	}
 }

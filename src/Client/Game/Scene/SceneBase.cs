@@ -53,7 +53,7 @@ namespace Client.Game.Scene
 				{
 					return;
 				}
-				DOTween.RestartAll();
+				DOTween.PlayAll();
 
 				if(!initalized)
 				{

@@ -252,8 +252,7 @@ namespace Client.Game.Scene
 			{
 				return false;
 			}
-			// From here on, forwardStage is the newly opened stage, and the dialog text and the
-			// list lookup both use it.
+			// From here on, forwardStage is the newly opened stage, and the dialog text uses it.
 			forwardStage++;
 			//一つ先を解放しておく
 			StageInfo.Instance.SetForwordStage(forwardStage);
@@ -263,10 +262,10 @@ namespace Client.Game.Scene
 			{
 			});
 			//解放セーブ
-			int index = StageInfo.UpdateStageList.IndexOf(forwardStage);
+			int index = StageInfo.UpdateStageList.IndexOf(forwardStage-1);
 			for(int i = index; i < StageInfo.UpdateStageList.Count; i++)
 			{
-				PlayerPrefsEx.SetInt(GameConfig.SaveKey.OpenInfoDialog.ToString()+i.ToString(),1,true);
+				PlayerPrefsEx.SetInt(GameConfig.SaveKey.OpenInfoDialog.ToString()+StageInfo.UpdateStageList[i].ToString(),1,true);
 			}
 			return true;
 		}
