@@ -24,7 +24,6 @@ namespace Tests
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
         static readonly string[] Vars = { "UNITY_SERVER", "UNITY_DEBUG_BUILD", "UNITY_LANGUAGE", "UNITY_PLAYERPREFS" };
         readonly Dictionary<string, string> savedVars = Vars.ToDictionary(v => v, Environment.GetEnvironmentVariable);
-        readonly List<string> dummyScenes = new List<string>();
 
         public StartTests()
         {
@@ -33,18 +32,11 @@ namespace Tests
             Environment.SetEnvironmentVariable("UNITY_SERVER", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
             listener.Stop();
             SceneKit.RegisterAll();
-            // 後の issue が書くシーンの代わり
-            foreach (string name in new[] { "StageSelectScene", "ZombieScene" }.Where(n => !Engine.SceneBuilders.ContainsKey(n)))
-            {
-                Engine.SceneBuilders[name] = () => new GameObject(name);
-                dummyScenes.Add(name);
-            }
         }
 
         public void Dispose()
         {
             foreach (var pair in savedVars) Environment.SetEnvironmentVariable(pair.Key, pair.Value);
-            foreach (string name in dummyScenes) Engine.SceneBuilders.Remove(name);
             typeof(Application).GetField("<isQuitting>k__BackingField", Any).SetValue(null, false);
             PlayerPrefs.Reload();
         }
