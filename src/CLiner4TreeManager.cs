@@ -174,7 +174,7 @@ class CLiner4TreeManager                                //4分木による空間
             }
         }
 
-        int num = (int)RB_Elem >> ((int)level * 2);
+        int num = RB_Elem >> ((int)level * 2);
         int add_num = (int)((m_iPow[m_uiLevel - level] - 1) / 3);
 
         num += add_num;
@@ -203,7 +203,7 @@ class CLiner4TreeManager                                //4分木による空間
 
     public int getPointElem(float pos_x, float pos_y)					        //指定座標の空間番号取得
     {
-        return (int)get2DMortonNumber(((ushort)((pos_x - m_fLeft) / m_fUnit_W)), ((ushort)((pos_y - m_fTop) / m_fUnit_H)));
+        return get2DMortonNumber(((ushort)((pos_x - m_fLeft) / m_fUnit_W)), ((ushort)((pos_y - m_fTop) / m_fUnit_H)));
     }
 
     void deleteCell()											//空間解放

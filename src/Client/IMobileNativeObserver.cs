@@ -45,11 +45,11 @@ namespace Client
             AdSponcered.text = ad.AdSponserd;
             AdImage.texture = ad.AdImage;
 
-            ad.setClickListener(((Component)AdImage).gameObject);
+            ad.setClickListener(AdImage.gameObject);
             ad.setClickListener(showButton);
-            ad.setClickListener(((Component)AdTitle).gameObject);
-            ad.setClickListener(((Component)AdDescription).gameObject);
-            ad.setClickListener(((Component)AdSponcered).gameObject);
+            ad.setClickListener(AdTitle.gameObject);
+            ad.setClickListener(AdDescription.gameObject);
+            ad.setClickListener(AdSponcered.gameObject);
 
             loaded = true;
             onFinished();

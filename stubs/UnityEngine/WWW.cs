@@ -25,7 +25,7 @@ namespace UnityEngine
         public byte[] bytes { get; private set; } = new byte[0];
         public Texture2D textureNonReadable { get { return done && error == null ? new Texture2D(0, 0) { name = url } : null; } }
 
-        public WWW(string url) : this(url, (WWWForm)null) { }
+        public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
             this.url = Redirect(url);

@@ -107,7 +107,7 @@ namespace Client.Framework.Core
         public static float FRand(float min, float max, int per = 1000)
         {
             int value = UnityEngine.Random.Range((int)Mathf.Floor(min * per), (int)Mathf.Floor(max * per) + 1);
-            return (float)value / (float)per;
+            return (float)value / per;
         }
 
         /// <summary> ロット </summary>
