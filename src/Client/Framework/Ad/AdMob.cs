@@ -147,11 +147,9 @@ namespace Client.Framework.Ad
 		{
             var param = new System.Collections.Generic.Dictionary<string, string>();
             param["bundleid"] = GameConfig.BundleId;
-            var deviceid = Server.ServerConfig.DeviceType.android.ToString();
-            param["device"] = deviceid;
+            param["device"] = Server.ServerConfig.DeviceType.android.ToString();
 
-            string lang = "etc";
-            param["language"] = lang;
+            param["language"] = "etc";
             string language = GameSingleton<Framework.Localization.LocalizeManager>.Instance.GetCurrentShortLang();
             if (language == "jp" || language == "en")
             {
@@ -166,8 +164,7 @@ namespace Client.Framework.Ad
                 {
                     try
                     {
-                        var time = int.Parse(www.text);
-                        interstitialTimer = time;
+                        interstitialTimer = int.Parse(www.text);
                     }
                     catch (System.Exception ex)
                     {

@@ -42,12 +42,11 @@ namespace Client.Framework.Ad
 
         private void RequestRewardBasedVideo()
         {
-			string unitId = android_Movie;
             var instance = RewardBasedVideoAd.Instance;
             var request = new AdRequest.Builder().Build();
             state = State.Loading;
 			Debug.Log("AdmobPlugin: RequestRewardBasedVideo");
-            instance.LoadAd(request, unitId);
+            instance.LoadAd(request, android_Movie);
         }
         private void RegistHandler()
         {

@@ -199,8 +199,7 @@ namespace Client.Framework.Core
 
         long _GetUnixTime()
         {
-            var t = (DateTime.Now.ToUniversalTime() - UNIX_EPOCH).TotalSeconds;
-            return (long)t;
+            return (long)(DateTime.Now.ToUniversalTime() - UNIX_EPOCH).TotalSeconds;
         }
         /// <summary>
 		/// サーバーから時間を取得する
@@ -213,8 +212,7 @@ namespace Client.Framework.Core
                 bool received = false;
                 if (string.IsNullOrEmpty(www.error))
                 {
-                    var json = www.text;
-                    var clazz = LitJson.JsonMapper.ToObject<TimeClass>(json);
+                    var clazz = LitJson.JsonMapper.ToObject<TimeClass>(www.text);
                     if (clazz != null)
                     {
                         serverUnixTime = (long)clazz.st;

@@ -110,9 +110,7 @@ namespace Client.Framework.Server
 		/// <returns></returns>
 		public int GetSuccessCount(int stageIndex)
 		{
-			int count = PlayerPrefsEx.GetInt(SaveKey.StageProgressSuccess.ToString() + stageIndex.ToString(), 0);
-
-			return count;
+			return PlayerPrefsEx.GetInt(SaveKey.StageProgressSuccess.ToString() + stageIndex.ToString(), 0);
 		}
 
 		/// <summary>
@@ -122,9 +120,7 @@ namespace Client.Framework.Server
 		/// <returns></returns>
 		public int GetFailedCount(int stageIndex)
 		{
-			int count = PlayerPrefsEx.GetInt(SaveKey.StageProgressFailed.ToString() + stageIndex.ToString(), 0);
-
-			return count;
+			return PlayerPrefsEx.GetInt(SaveKey.StageProgressFailed.ToString() + stageIndex.ToString(), 0);
 		}
 
 		/// <summary>

@@ -355,8 +355,7 @@ namespace Client.Game.Scene
 					}
 					else
 					{
-						var sceneName = "StageSelectScene";
-						GameSingleton<SceneManager>.Instance.Load(sceneName, 0.25f, "ColorFadeTransition");
+						GameSingleton<SceneManager>.Instance.Load("StageSelectScene", 0.25f, "ColorFadeTransition");
 					}
 				}
 
