@@ -38,7 +38,7 @@ namespace Client
             IMobileSdkAdsUnityPlugin.registerInline(IMOBILE_NATIVE_PID, IMOBILE_NATIVE_MID, IMOBILE_NATIVE_SID);
             IMobileSdkAdsUnityPlugin.start(IMOBILE_NATIVE_SID);
 
-            Action<IMobileNativeAdObject[]> aa = delegate(IMobileNativeAdObject[] adArray){
+            Action<IMobileNativeAdObject[]> getNativeCallback = delegate(IMobileNativeAdObject[] adArray){
             IMobileNativeAdObject ad = adArray[0];  
             AdTitle.text = ad.AdTitle;
             AdDescription.text = ad.AdDescription;
@@ -54,7 +54,7 @@ namespace Client
             loaded = true;
             onFinished();
             };
-            IMobileSdkAdsUnityPlugin.getNativeAdData(IMOBILE_NATIVE_SID, aa);
+            IMobileSdkAdsUnityPlugin.getNativeAdData(IMOBILE_NATIVE_SID, getNativeCallback);
         }
 
         public void Show()

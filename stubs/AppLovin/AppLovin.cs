@@ -6,12 +6,12 @@ using UnityEngine;
 
 public class AppLovin
 {
-    private static string listener;
+    private static string listenerName;
     private static bool loaded;
 
     public static void InitializeSdk() { }
 
-    public static void SetUnityAdListener(string gameObjectName) { listener = gameObjectName; }
+    public static void SetUnityAdListener(string gameObjectName) { listenerName = gameObjectName; }
 
     public static bool IsIncentInterstitialReady() { return loaded; }
 
@@ -36,7 +36,7 @@ public class AppLovin
 
     private static void Send(string ev)
     {
-        GameObject target = listener == null ? null : GameObject.Find(listener);
+        GameObject target = listenerName == null ? null : GameObject.Find(listenerName);
         if (target != null) target.SendMessage("onAppLovinEventReceived", ev);
     }
 }

@@ -15,7 +15,7 @@ namespace GameServer
 {
     public static class Program
     {
-        static int port = 8808, interstitial = 100, nextUser = 1;
+        static int port = 8808, interstitialInterval = 100, nextUser = 1;
         static long timeOffset;
         static string minVersion = "0", storeUrl = "https://example.com/store";
         static int? compensationAll;
@@ -68,7 +68,7 @@ namespace GameServer
                 if (a == "--min-version") minVersion = next();
                 else if (a == "--store-url") storeUrl = next();
                 else if (a == "--compensation-all") compensationAll = int.Parse(next(), CultureInfo.InvariantCulture);
-                else if (a == "--interstitial") interstitial = int.Parse(next(), CultureInfo.InvariantCulture);
+                else if (a == "--interstitial") interstitialInterval = int.Parse(next(), CultureInfo.InvariantCulture);
                 else if (a == "--time-offset") timeOffset = long.Parse(next(), CultureInfo.InvariantCulture);
                 else if (a == "--compensation")
                 {
@@ -162,7 +162,7 @@ namespace GameServer
             if (Is(path, "infection/stageprogress.php") || Is(path, "infection/stageprogress_version.php"))
                 return "result=ok";
             if (Is(path, "infection/interstitial_interval.php"))
-                return interstitial.ToString(CultureInfo.InvariantCulture);
+                return interstitialInterval.ToString(CultureInfo.InvariantCulture);
             status = 404;
             return "error=not_found";
         }

@@ -48,10 +48,10 @@ namespace  Client.Framework.Colliders
                 //対象物とcollider1が重なりあった場合の矯正ベクトル
                 //矯正量
                 float d1 = Mathf.Sqrt(d0);
-                Vector3 gosa = new Vector3(dx / d1, dy / d1, 0);
-                result.contactPosision = collider2.position + gosa * collider2.size.x;
+                Vector3 normal = new Vector3(dx / d1, dy / d1, 0);
+                result.contactPosision = collider2.position + normal * collider2.size.x;
 
-                result.pushVector = gosa * (r - d1);
+                result.pushVector = normal * (r - d1);
             }
 
         }

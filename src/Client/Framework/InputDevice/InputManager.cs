@@ -26,8 +26,8 @@ namespace Client.Framework.InputDevice
             GameObject touched = null;
             foreach (var rect in FindObjectsOfType<RectTransform>())
             {
-                Vector2 d = point - rect.anchoredPosition;
-                if (Mathf.Abs(d.x) * 2 <= rect.sizeDelta.x && Mathf.Abs(d.y) * 2 <= rect.sizeDelta.y)
+                Vector2 offset = point - rect.anchoredPosition;
+                if (Mathf.Abs(offset.x) * 2 <= rect.sizeDelta.x && Mathf.Abs(offset.y) * 2 <= rect.sizeDelta.y)
                 {
                     touched = rect.gameObject;
                 }

@@ -16,7 +16,7 @@ namespace Client.Framework.Native
             public Action<bool> OnClosed;
         }
 
-        private Dialog open;
+        private Dialog openDialog;
 
         // 開いているダイアログ (無ければ null)
         public static Dialog Current
@@ -24,24 +24,24 @@ namespace Client.Framework.Native
             get
             {
                 NativeDialogManager manager = FindObjectOfType<NativeDialogManager>();
-                return manager == null ? null : manager.open;
+                return manager == null ? null : manager.openDialog;
             }
         }
 
         // OK ボタンだけのダイアログ
         public void ShowSubmitDialog(string message, Action<bool> onClosed)
         {
-            this.open = new Dialog { Title = string.Empty, Message = message, OnClosed = onClosed };
+            this.openDialog = new Dialog { Title = string.Empty, Message = message, OnClosed = onClosed };
             Debug.Log("[NativeDialog] " + message + " [OK]");
         }
 
         public static void Answer(int button)
         {
             NativeDialogManager manager = FindObjectOfType<NativeDialogManager>();
-            if (manager == null || manager.open == null) return;
+            if (manager == null || manager.openDialog == null) return;
 
-            Dialog dialog = manager.open;
-            manager.open = null;
+            Dialog dialog = manager.openDialog;
+            manager.openDialog = null;
             Debug.Log("[NativeDialog] closed " + button);
             if (dialog.OnClosed != null)
             {

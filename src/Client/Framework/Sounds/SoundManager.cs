@@ -92,10 +92,10 @@ namespace Client.Framework.Sounds
 		/// <summary>
 		/// BGMのセット(記録するだけで演奏はしない)
 		/// </summary>
-		/// <param name="voice_files">Voice file.</param>
-		public void SetBGM(params string[] voice_files)
+		/// <param name="bgm_files">BGM file.</param>
+		public void SetBGM(params string[] bgm_files)
 		{
-			foreach (string file in voice_files)
+			foreach (string file in bgm_files)
 			{
 				#if UNITY_EDITOR
 				if( this.SoundBasePath.IndexOf("Resources/")>=0){

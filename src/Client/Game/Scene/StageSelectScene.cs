@@ -203,16 +203,16 @@ namespace Client.Game.Scene
 
 				// The stage-20 script plays only when stage 20 is open, the clear flag count of
 				// its own label is 0, and the label exists. The banner is hidden first.
-				string debugLabel = "StageSelectSceneStage"+20;
+				string scriptLabel = "StageSelectSceneStage"+20;
 				if(forwardStage >= 20)
 				{
 					//コレクションボタン回して
 					collectionButton.SetActive(true);
 
-					if(SceneSingleton<ScriptEngine>.Instance.GetClearFlagCount(debugLabel) == 0 && SceneSingleton<ScriptEngine>.Instance.IsExistLabel(debugLabel))
+					if(SceneSingleton<ScriptEngine>.Instance.GetClearFlagCount(scriptLabel) == 0 && SceneSingleton<ScriptEngine>.Instance.IsExistLabel(scriptLabel))
 					{
 						GameSingleton<AdMob>.Instance.ShowBanner(false);
-						SceneSingleton<ScriptEngine>.Instance.Play(debugLabel, ()=>
+						SceneSingleton<ScriptEngine>.Instance.Play(scriptLabel, ()=>
 						{
 						});
 					}
