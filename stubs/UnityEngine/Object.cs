@@ -235,7 +235,7 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
-        public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
+        public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get { return parentRef; } set { SetParent(value); } }
         public Transform root { get { return parentRef == null ? this : parentRef.root; } }
